@@ -8,7 +8,7 @@ namespace objConv
         public static void Main(string[] args)
         {
             int[] intensity = new int[16];
-            int num = 0;            
+            int colourCount = 0;
             if (args.Length < 2)
             {
                 Console.WriteLine("Usage: convpal16.exe <palfile> <outfile>\n");
@@ -23,9 +23,9 @@ namespace objConv
 
             string[] infile = File.ReadAllLines(args[0]);
             // Line 2 must hold the colour count 16, and lines 3 to 18 hold one "R G B" entry each.
-            if (infile.Length < 19 || !int.TryParse(infile[2], out num) || num != 16)
+            if (infile.Length < 19 || !int.TryParse(infile[2], out colourCount) || colourCount != 16)
             {
-                Console.WriteLine("Invalid input file. Ensure PSP7 format. {0}\n", num);
+                Console.WriteLine("Invalid input file. Ensure PSP7 format. {0}\n", colourCount);
                 System.Environment.Exit(0);
             }
 
