@@ -63,8 +63,7 @@ namespace objConv
             int highB = 1 << 15; // Should always be high.
             // Bit 15 is always set, red sits in bits 10-14, green in 5-9 and blue in 0-4; white
             // (255,255,255) gives $FFFF.
-            int finalInt = highB | (newR << 10) | (newG << 5) | newB;
-            return finalInt;
+            return highB | (newR << 10) | (newG << 5) | newB;
         }
     }
 }
