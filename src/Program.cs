@@ -7,7 +7,6 @@ namespace objConv
     {
         public static void Main(string[] args)
         {
-            int[] intensity = new int[16];
             int colourCount = 0;
             if (args.Length < 2)
             {
